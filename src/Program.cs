@@ -24,11 +24,16 @@ namespace demo_serial_port_test
 			Console.WriteLine("Handle is: " + fs.SafeFileHandle.DangerousGetHandle().ToInt32());
 
 			// The raw descriptor is passed as an int, so the native call gets the same narrowed
-			// value printed above. Its result is only printed, never checked, so a failed address
-			// selection still returns the stream.
+			// value printed above. A failed address selection closes the stream and throws.
 			var ioctl_result = invoke_ioctl(fs.SafeFileHandle.DangerousGetHandle().ToInt32(), address);
 
 			Console.WriteLine("ioctl for " + bus + " addr " + address + " was " + ioctl_result);
+
+			if (ioctl_result < 0)
+			{
+				fs.Dispose();
+				throw new IOException("ioctl for " + bus + " addr " + address + " failed");
+			}
 
 			return fs;
 		}
